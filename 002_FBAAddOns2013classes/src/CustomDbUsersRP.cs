@@ -4,6 +4,8 @@ using System.Linq;
 using System.Web;
 using Microsoft.SharePoint;
 using System.Web.Security;
+using SPTwitterAuthSPSVB2013.classes;
+using SPTwitterAuthSPSVB2013.linq;
 
 namespace FBAAddOns2013.classes
 {
@@ -13,7 +15,7 @@ namespace FBAAddOns2013.classes
     /// </summary>
     class CustomDbUsersRP : RoleProvider
     {
-        CustomDbUsersContextDataContext db = new CustomDbUsersContextDataContext("Data Source=dbserver.example\\sharepoint;Initial Catalog=CustomDbUsers;User Id=sa; Password=<password>;");
+        CustomDbUsersContextDataContext db = new CustomDbUsersContextDataContext();
 
         /// <summary>
         /// Role names are compared after Trim and ToLower on both sides, so " dynamicadmins "

@@ -7,7 +7,7 @@ namespace SPTwitterAuthSPSVB2013.classes
 {
     internal class CustomDbUsersRP : RoleProvider
     {
-        private CustomDbUsersContextDataContext db = new CustomDbUsersContextDataContext("Data Source=127.0.0.1;Initial Catalog=CustomDbUsers;User Id=sa; Password=<password>;");
+        private CustomDbUsersContextDataContext db = new CustomDbUsersContextDataContext();
         private string theRoleName = "DynamicAdmins";
 
         public override string[] GetUsersInRole(string roleName)

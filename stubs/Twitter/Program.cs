@@ -59,12 +59,13 @@ namespace TwitterStub
                 .Where(pair => pair.Length == 2)
                 .ToDictionary(pair => pair[0], pair => Uri.UnescapeDataString(pair[1].Trim('"')));
 
+            Func<string, string> field = name => oauth.ContainsKey(name) ? oauth[name] : null;
             string[] account = File.ReadAllLines(accountsFile)
                 .Select(line => line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
-                .FirstOrDefault(fields => fields.Length == 4 && oauth.ContainsKey("oauth_token") && fields[0] == oauth["oauth_token"]);
+                .FirstOrDefault(fields => fields.Length == 4 && fields[0] == field("oauth_token"));
 
-            if (account == null || !oauth.ContainsKey("oauth_signature") || oauth["oauth_consumer_key"] != consumerKey
-                || oauth["oauth_signature"] != Sign(request, form, oauth, consumerSecret, account[1]))
+            if (account == null || field("oauth_consumer_key") != consumerKey
+                || field("oauth_signature") != Sign(request, form, oauth, consumerSecret, account[1]))
             {
                 code = 401;
                 return Error("Could not authenticate you.");

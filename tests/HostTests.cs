@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Configuration;
 using System.Data.Common;
 using System.IO;
 using System.Linq;

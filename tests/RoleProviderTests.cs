@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.Data.Common;
 using System.IO;
 using System.Web.Configuration;
 using System.Web.Security;
@@ -20,15 +19,8 @@ namespace Security.Tests
             Directory.CreateDirectory(folder);
             AppDomain.CurrentDomain.SetData("DataDirectory", folder);
 
-            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings["CustomDbUsers"];
-            using (DbConnection connection = DbProviderFactories.GetFactory(settings.ProviderName).CreateConnection())
-            {
-                connection.ConnectionString = settings.ConnectionString;
-                connection.Open();
-                DbCommand command = connection.CreateCommand();
-                command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CustomDbUsers.sql")) + string.Join("", rows);
-                command.ExecuteNonQuery();
-            }
+            HostTests.Execute(Path.Combine(folder, "CustomDbUsers.sqlite"),
+                File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CustomDbUsers.sql")) + string.Join("", rows));
         }
 
         [Theory]

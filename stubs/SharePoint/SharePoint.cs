@@ -50,9 +50,11 @@ namespace Microsoft.SharePoint
 
         public Guid ID { get; private set; }
 
+        private SPWeb rootWeb;
+
         public SPWeb RootWeb
         {
-            get { return new SPWeb(); }
+            get { return rootWeb ?? (rootWeb = new SPWeb()); }
         }
 
         public void Dispose()
@@ -67,11 +69,17 @@ namespace Microsoft.SharePoint
             get { return new SPUser("i:0#.f|" + Membership.Provider.Name + "|" + HttpContext.Current.User.Identity.Name); }
         }
 
+        private Hashtable properties;
+
+        /// <summary>
+        /// Read from the file once for each SPWeb, as SharePoint loads a web's property bag with it.
+        /// </summary>
         public Hashtable AllProperties
         {
             get
             {
-                Hashtable properties = new Hashtable();
+                if (properties != null) return properties;
+                properties = new Hashtable();
                 string path = HostingEnvironment.MapPath("~/App_Data/RootWebProperties.txt");
                 if (path != null && File.Exists(path))
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Web.Configuration;
 using System.Web.Security;
 using Xunit;
@@ -56,6 +57,11 @@ namespace Security.Tests
             Assert.False(provider.IsUserInRole(" ", "DynamicAdmins"));
             Assert.Empty(provider.GetRolesForUser(""));
             Assert.Empty(provider.FindUsersInRole("DynamicAdmins", null));
+
+            // Requests check roles at the same time through the one provider.
+            Assert.All(Enumerable.Range(0, 2000).AsParallel().WithDegreeOfParallelism(8).Select(i => i % 3 == 0
+                ? provider.GetUsersInRole("DynamicAdmins").Length == 1
+                : provider.IsUserInRole(i % 2 == 0 ? "bob" : "carol", "DynamicAdmins") == (i % 2 == 0)), Assert.True);
 
             // Roles can't be changed.
             Assert.Throws(changeException, () => provider.AddUsersToRoles(new[] { "carol" }, new[] { "DynamicAdmins" }));

@@ -15,7 +15,8 @@ namespace FBAAddOns2013.classes
     /// </summary>
     class CustomDbUsersRP : RoleProvider
     {
-        CustomDbUsersContextDataContext db = new CustomDbUsersContextDataContext();
+        // A new context for each query: one context can't serve requests that check roles at the same time.
+        CustomDbUsersContextDataContext db { get { return new CustomDbUsersContextDataContext(); } }
 
         /// <summary>
         /// Role names are compared after Trim and ToLower on both sides, so " dynamicadmins "
@@ -77,8 +78,7 @@ namespace FBAAddOns2013.classes
             return new string[] { theRoleName };
         }
         /// <summary>
-        /// Despite the method name, this is an exact match after Trim and ToLower, not a wildcard
-        /// search; it returns at most the stored spellings of that one name.
+        /// Returns the stored names that contain usernameToMatch, both compared after Trim and ToLower.
         /// </summary>
         public override string[] FindUsersInRole(string roleName, string usernameToMatch)
         {
@@ -93,7 +93,7 @@ namespace FBAAddOns2013.classes
                 SPSecurity.RunWithElevatedPrivileges(delegate()
                 {
                     users = (from x in db.CustomDbUsersLists
-                             where x.isadmin == 1 && x.username.Trim().ToLower() == usernameToMatch.Trim().ToLower()
+                             where x.isadmin == 1 && x.username.Trim().ToLower().Contains(usernameToMatch.Trim().ToLower())
                              select x.username).ToArray();
                 });
 

@@ -99,7 +99,11 @@ namespace SPTwitterAuthSPSVB2013.CustomDbUserLoginWebPart
                 return;
             }
 
-            SPClaimsUtility.AuthenticateFormsUser(this.Context.Request.UrlReferrer, this.vsUsername, this.vsPassword);
+            if (!SPClaimsUtility.AuthenticateFormsUser(this.Context.Request.UrlReferrer, this.vsUsername, this.vsPassword))
+            {
+                litStatus.Text = "Invalid username or password.";
+                return;
+            }
             FormsAuthentication.RedirectFromLoginPage(this.vsUsername, true);
         }
     }

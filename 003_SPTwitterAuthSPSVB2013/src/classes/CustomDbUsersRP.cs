@@ -7,7 +7,8 @@ namespace SPTwitterAuthSPSVB2013.classes
 {
     internal class CustomDbUsersRP : RoleProvider
     {
-        private CustomDbUsersContextDataContext db = new CustomDbUsersContextDataContext();
+        // A new context for each query: one context can't serve requests that check roles at the same time.
+        private CustomDbUsersContextDataContext db { get { return new CustomDbUsersContextDataContext(); } }
         private string theRoleName = "DynamicAdmins";
 
         public override string[] GetUsersInRole(string roleName)
@@ -64,7 +65,7 @@ namespace SPTwitterAuthSPSVB2013.classes
             {
 
                 users = db.CustomDbUsersLists
-                    .Where(x => x.isadmin == 1 && x.username.Trim().ToLower() == usernameToMatch.Trim().ToLower())
+                    .Where(x => x.isadmin == 1 && x.username.Trim().ToLower().Contains(usernameToMatch.Trim().ToLower()))
                     .Select(x => x.username)
                     .ToArray();
 

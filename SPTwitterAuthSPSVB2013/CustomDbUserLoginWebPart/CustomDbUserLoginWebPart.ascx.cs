@@ -47,8 +47,7 @@ namespace SPTwitterAuthSPSVB2013.CustomDbUserLoginWebPart
             {
                 try
                 {
-                    bool IsAuthenticated = HttpContext.Current.User.Identity.IsAuthenticated;
-                    if (IsAuthenticated)
+                    if (HttpContext.Current.User.Identity.IsAuthenticated)
                     {
                         phLogIn.Visible = false;
                         phMessage.Visible = true;

@@ -87,22 +87,18 @@ namespace SPTwitterAuthSPSVB2013.TwitterPosterWebPart
             // Click handler.
             @__ctrl.DefaultButton = "imgbtnNewTweet";
             @__ctrl.CssClass = "div-panel";
-            System.Web.UI.IParserAccessor @__parser = ((System.Web.UI.IParserAccessor)(@__ctrl));
+            System.Web.UI.IParserAccessor @__parser = @__ctrl;
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl(@"
                 <table cellpadding=""0"" cellspacing=""0"" border=""0"">
                     <tr>
                         <td>
                             "));
-            global::System.Web.UI.WebControls.TextBox __ctrl1;
-            __ctrl1 = this.__BuildControltxtNewTweet();
-            @__parser.AddParsedSubObject(__ctrl1);
+            @__parser.AddParsedSubObject(this.__BuildControltxtNewTweet());
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl(@"
                         </td>
                         <td>
                             "));
-            global::System.Web.UI.WebControls.ImageButton __ctrl2;
-            __ctrl2 = this.__BuildControlimgbtnNewTweet();
-            @__parser.AddParsedSubObject(__ctrl2);
+            @__parser.AddParsedSubObject(this.__BuildControlimgbtnNewTweet());
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl(@"
                         </td>
                     </tr>
@@ -146,7 +142,7 @@ namespace SPTwitterAuthSPSVB2013.TwitterPosterWebPart
             @__ctrl.ID = "phBody";
             // The body starts hidden and is shown only once GetTwitterData returns data.
             @__ctrl.Visible = false;
-            System.Web.UI.IParserAccessor @__parser = ((System.Web.UI.IParserAccessor)(@__ctrl));
+            System.Web.UI.IParserAccessor @__parser = @__ctrl;
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl(@"
 
     <script type=""text/javascript"">window.jQuery || document.write('<script src=""_layouts/15/SPTwitterAuthSPSVB2013/resources/jquery-1.7.2.min.js"">\x3C/script>')</script>
@@ -246,9 +242,7 @@ namespace SPTwitterAuthSPSVB2013.TwitterPosterWebPart
         <h3>What's on your mind?</h3>
         <div>
             "));
-            global::System.Web.UI.WebControls.Panel __ctrl1;
-            __ctrl1 = this.__BuildControlPanel1();
-            @__parser.AddParsedSubObject(__ctrl1);
+            @__parser.AddParsedSubObject(this.__BuildControlPanel1());
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl(@"
         </div>
         <div>
@@ -256,20 +250,14 @@ namespace SPTwitterAuthSPSVB2013.TwitterPosterWebPart
                 <tr>
                     <td id=""td-twitter-pic"">
                         "));
-            global::System.Web.UI.WebControls.Literal __ctrl2;
-            __ctrl2 = this.__BuildControllitTwitPic();
-            @__parser.AddParsedSubObject(__ctrl2);
+            @__parser.AddParsedSubObject(this.__BuildControllitTwitPic());
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl(@"
                     </td>
                     <td id=""td-twitter-tweet"">
                         <h1>"));
-            global::System.Web.UI.WebControls.Literal __ctrl3;
-            __ctrl3 = this.__BuildControllitTwitQuote();
-            @__parser.AddParsedSubObject(__ctrl3);
+            @__parser.AddParsedSubObject(this.__BuildControllitTwitQuote());
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl("</h1>\r\n                        <h2>"));
-            global::System.Web.UI.WebControls.Literal __ctrl4;
-            __ctrl4 = this.__BuildControllitTwitTime();
-            @__parser.AddParsedSubObject(__ctrl4);
+            @__parser.AddParsedSubObject(this.__BuildControllitTwitTime());
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl(@"</h2>
                     </td>
                 </tr>
@@ -292,17 +280,13 @@ namespace SPTwitterAuthSPSVB2013.TwitterPosterWebPart
         
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
         private void __BuildControlTree(SPTwitterAuthSPSVB2013.TwitterPosterWebPart.TwitterPosterWebPart __ctrl) {
-            global::System.Web.UI.WebControls.PlaceHolder __ctrl1;
-            __ctrl1 = this.__BuildControlphBody();
-            System.Web.UI.IParserAccessor @__parser = ((System.Web.UI.IParserAccessor)(__ctrl));
-            @__parser.AddParsedSubObject(__ctrl1);
+            System.Web.UI.IParserAccessor @__parser = __ctrl;
+            @__parser.AddParsedSubObject(this.__BuildControlphBody());
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl(@"
 
 <p style=""color: red;"">
     "));
-            global::System.Web.UI.WebControls.Literal __ctrl2;
-            __ctrl2 = this.__BuildControllitStatus();
-            @__parser.AddParsedSubObject(__ctrl2);
+            @__parser.AddParsedSubObject(this.__BuildControllitStatus());
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl(@"
 </p>
 "));
@@ -390,7 +374,7 @@ namespace SPTwitterAuthSPSVB2013.TwitterPosterWebPart
                         oAuth.TokenSecret = tData.TokenSecret;
                         // The status is trimmed and URL-encoded into the request body as
                         // "status=...".
-                        string responseData = oAuth.oAuthWebRequest(oAuthTwitter.Method.POST, oAuth.TWITTER_UPDATE, "status=" + oAuth.UrlEncode(this.txtNewTweet.Text.Trim()));
+                        oAuth.oAuthWebRequest(oAuthTwitter.Method.POST, oAuth.TWITTER_UPDATE, "status=" + oAuth.UrlEncode(this.txtNewTweet.Text.Trim()));
                         #region Process JSON
                         // The sent text is shown HTML-encoded in place of the latest post, so the
                         // user sees the result without another API call. This display uses the

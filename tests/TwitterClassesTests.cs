@@ -42,13 +42,13 @@ namespace Security.Tests
         [Fact]
         public void TwitterDataReadsVerifyCredentialsWithAndWithoutStatus()
         {
-            TwitterData withStatus = TwitterData.ProcessJsonResponeFromVerify(
+            TwitterData withStatus = TwitterData.ProcessJsonResponseFromVerify(
                 "{\"screen_name\":\"bob\",\"profile_image_url\":\"http://x/p.png\",\"status\":{\"text\":\"hi <b>\",\"created_at\":\"Sun Dec 13 21:43:21 +0000 2026\"}}");
             Assert.Equal("http://x/p.png", withStatus.ProfileImageUrl);
             Assert.Equal("hi <b>", withStatus.LatestPostText);
             Assert.Equal("Sun Dec 13 21:43:21 +0000 2026", withStatus.LatestPostCreatedAt);
 
-            TwitterData withoutStatus = TwitterData.ProcessJsonResponeFromVerify("{\"profile_image_url\":\"http://x/p.png\"}");
+            TwitterData withoutStatus = TwitterData.ProcessJsonResponseFromVerify("{\"profile_image_url\":\"http://x/p.png\"}");
             Assert.Equal("http://x/p.png", withoutStatus.ProfileImageUrl);
             Assert.Null(withoutStatus.LatestPostText);
             Assert.Null(withoutStatus.LatestPostCreatedAt);

@@ -442,7 +442,7 @@ namespace SPTwitterAuthSPSVB2013.TwitterPosterWebPart
                                 // The verify response replaces tData entirely, so the token pair
                                 // has to be copied back onto it from the request object
                                 // afterwards.
-                                tData = TwitterData.ProcessJsonResponeFromVerify(responseData);
+                                tData = TwitterData.ProcessJsonResponseFromVerify(responseData);
 
                                 tData.Token = oAuth.Token;
                                 tData.TokenSecret = oAuth.TokenSecret;

@@ -15,7 +15,7 @@ namespace SPTwitterAuthSPSVB2013.classes
         /// Reads the picture and the latest status from the body of account/verify_credentials;
         /// an account without a status leaves the post fields null.
         /// </summary>
-        public static TwitterData ProcessJsonResponeFromVerify(string json)
+        public static TwitterData ProcessJsonResponseFromVerify(string json)
         {
             var user = (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(json);
             var status = user.ContainsKey("status") ? user["status"] as Dictionary<string, object> : null;
